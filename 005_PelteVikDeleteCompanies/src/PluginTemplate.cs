@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-using Shared.Lic; using System.Runtime.CompilerServices;
+using Shared.Licensing; using System.Runtime.CompilerServices;
 
 namespace PelteVik.DeleteCompanies
 {
@@ -30,7 +30,7 @@ namespace PelteVik.DeleteCompanies
                 // stays loaded but adds nothing.
                 QLicenseManager.GetInstance.Initialize();
 
-                if (!QLicenseManager.GetInstance.IsLicenseActivated())
+                if (!QLicenseManager.GetInstance.IsActivated)
                     return;
 
                 RegisterCommand(GetResourceString(238), GetResourceString(338), RemoveCompanies);
