@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Act.UI;
 using Shared.Licensing;
 using Act.UI.Core;
+using ElviLin;
 
 namespace Norreren.BlankTheContact
 {

@@ -7,6 +7,8 @@ using Act.Framework;
 using System.Windows.Forms;
 
 using System.Resources;
+using ElviLin;
+using PelteVik.ElviLin.Properties;
 
 namespace PelteVik.BlankTheContact
 {

@@ -55,6 +55,24 @@ namespace PelteVik.ElviLin.Properties {
             object obj = Manager.GetObject("PROGGIO", resourceCulture);
             return ((byte[])(obj));
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to BlankTheContact.
+        /// </summary>
+        internal static string _blankTheContact {
+            get {
+                return Manager.GetString("_blankTheContact", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Tools.
+        /// </summary>
+        internal static string _whitelister {
+            get {
+                return Manager.GetString("_whitelister", resourceCulture);
+            }
+        }
     }
 }
 #pragma warning restore 1591
