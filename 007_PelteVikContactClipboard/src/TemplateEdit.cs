@@ -49,7 +49,7 @@ namespace PelteVik.ContactClipboard
 
                 fieldAndValue = templateArray[i];
                 //Get the field name
-                tValue = fieldAndValue.ToString().Substring(0, fieldAndValue.IndexOf("<")).Trim();
+                tValue = fieldAndValue.ToString().Substring(0, fieldAndValue.IndexOf("<") < 0 ? fieldAndValue.Length : fieldAndValue.IndexOf("<")).Trim();
 
                 
                 fieldArray[i] = tValue;
