@@ -13,7 +13,7 @@ namespace PelteVik.Notes2History
 {
     public class PluginTemplate : IPlugin
     {
-        private const string MIRegisterMenuName = "MIRegisterMenuName";
+        private const string MIRegisterMenuName = "MenuReferenceMapMIRegisterMenuName";
         private const string MIRegisterMenuCaption = "MIRegisterMenuCaption";
         private const string PluginMenuCaption = "PluginMenuCaption";
         private const string PluginMenuCaption2 = "PluginMenuCaption2";
