@@ -17,8 +17,17 @@ namespace ElviLin
         public ACLWindow()
         {
             Text = "ACL Whitelister";
+            ClientSize = new System.Drawing.Size(480, 300);
             TableLayoutPanel layout = new TableLayoutPanel();
             layout.Dock = DockStyle.Fill;
+            layout.ColumnCount = 3;
+            for (int column = 0; column < 3; column++)
+            {
+                layout.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 33.3f));
+            }
+            layout.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+            layout.RowStyles.Add(new RowStyle(SizeType.Percent, 100f));
+            layout.RowStyles.Add(new RowStyle(SizeType.AutoSize));
             AddList(layout, 0, "Teams", listTeams);
             AddList(layout, 1, "Users", listUsers);
             AddList(layout, 2, "Selected", listSelected);
