@@ -11,8 +11,6 @@ namespace PelteVik.ContactClipboard.Properties {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
-        private static global::System.Globalization.CultureInfo resourceCulture;
-        
         /// <summary>
         ///   Returns the cached ResourceManager instance used by this class.
         /// </summary>
@@ -30,7 +28,7 @@ namespace PelteVik.ContactClipboard.Properties {
         /// </summary>
         internal static global::System.Drawing.Icon paste_32 {
             get {
-                return ((global::System.Drawing.Icon)(ResourceManager.GetObject("paste_32", resourceCulture)));
+                return ((global::System.Drawing.Icon)(ResourceManager.GetObject("paste_32")));
             }
         }
     }
