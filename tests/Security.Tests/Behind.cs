@@ -19,11 +19,15 @@ namespace Security.Tests
     {
         const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
-        public static object Call(object plugin, string method, params object[] args)
+        public static object Call(object plugin, string method, params object[] args) => Invoke(plugin.GetType(), plugin, method, args);
+
+        public static object CallStatic(Type type, string method, params object[] args) => Invoke(type, null, method, args);
+
+        static object Invoke(Type type, object target, string method, object[] args)
         {
             try
             {
-                return plugin.GetType().GetMethod(method, Any).Invoke(plugin, args);
+                return type.GetMethod(method, Any).Invoke(target, args);
             }
             catch (TargetInvocationException e)
             {

@@ -10,17 +10,17 @@ namespace Security.Tests
     {
         public static readonly object[][] AddIns =
         {
-            new object[] { typeof(Norreren.BlankTheContact.PluginTemplate) },
-            new object[] { typeof(PelteVik.BlankTheContact.PluginTemplate) },
-            new object[] { typeof(PelteVik.DeleteCompanies.PluginTemplate) },
-            new object[] { typeof(Norreren.DeleteCompanies.PluginTemplate) },
-            new object[] { typeof(PelteVik.ContactClipboard.CopyPaste) },
-            new object[] { typeof(PelteVik.Notes2History.PluginTemplate) },
+            new object[] { typeof(Norreren.BlankTheContact.PluginTemplate), false },
+            new object[] { typeof(PelteVik.BlankTheContact.PluginTemplate), false },
+            new object[] { typeof(PelteVik.DeleteCompanies.PluginTemplate), true },
+            new object[] { typeof(Norreren.DeleteCompanies.PluginTemplate), true },
+            new object[] { typeof(PelteVik.ContactClipboard.CopyPaste), false },
+            new object[] { typeof(PelteVik.Notes2History.PluginTemplate), false },
         };
 
         [Theory]
         [MemberData(nameof(AddIns))]
-        public void Logon_without_a_licence_registers_nothing(Type addIn)
+        public void Logon_without_a_licence_registers_nothing_and_logoff_completes(Type addIn, bool hiddenStrings)
         {
             Behind.NewUserFolder();
             ActApplication app = ActHost.Program.NewApplication();
@@ -31,6 +31,11 @@ namespace Security.Tests
             Assert.Empty(app.RegisteredCommands);
             Assert.Empty(app.Explorer.CommandBarCollection["Tools"].ControlCollection[""].SubItems);
             Assert.Empty(app.Explorer.CommandBarCollection["MainMenuCaption"].ControlCollection[""].SubItems);
+            // 005 and 006 name the command that logoff revokes by a hidden string.
+            if (hiddenStrings)
+                Assert.Throws<NotSupportedException>(app.Logoff);
+            else
+                app.Logoff();
         }
 
         [Fact]
@@ -52,7 +57,6 @@ namespace Security.Tests
             string[] lines = output.ToString().Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
             Assert.Equal(AddIns.Select(a => "== " + ((Type)a[0]).FullName), lines.Where(l => l.StartsWith("== ")));
             Assert.Equal(6, lines.Count(l => l == "   commands: none"));
-            // The two DeleteCompanies add-ins name their command by a hidden string at logoff.
             Assert.Equal(new[]
             {
                 "   PelteVik.DeleteCompanies raised at logoff: NotSupportedException: Hidden string 238 is not in the sources.",
