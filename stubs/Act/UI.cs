@@ -84,34 +84,38 @@ namespace Act.UI
         public Contact CurrentContact { get; set; }
     }
 
-    public class UICompanyManager
+    /// <summary>A UI manager acts on the application's current view and nothing else.</summary>
+    public abstract class UIManager
     {
-        public const string DetailView = "Company Detail";
         readonly ActApplication app;
+        readonly string detailView;
 
-        internal UICompanyManager(ActApplication app) { this.app = app; }
+        internal UIManager(ActApplication app, string detailView)
+        {
+            this.app = app;
+            this.detailView = detailView;
+        }
 
-        public void ShowDetailView() => app.ShowView(DetailView);
+        public void ShowDetailView() => app.ShowView(detailView);
 
         // Reloads the detail view when it is the current view.
-        public void RefreshCompanyDetailView()
+        protected void RefreshDetailView()
         {
-            if (app.CurrentViewName == DetailView) app.ShowView(DetailView);
+            if (app.CurrentViewName == detailView) app.ShowView(detailView);
         }
     }
 
-    public class UIGroupManager
+    public class UICompanyManager : UIManager
     {
-        public const string DetailView = "Group Detail";
-        readonly ActApplication app;
+        internal UICompanyManager(ActApplication app) : base(app, "Company Detail") { }
 
-        internal UIGroupManager(ActApplication app) { this.app = app; }
+        public void RefreshCompanyDetailView() => RefreshDetailView();
+    }
 
-        public void ShowDetailView() => app.ShowView(DetailView);
+    public class UIGroupManager : UIManager
+    {
+        internal UIGroupManager(ActApplication app) : base(app, "Group Detail") { }
 
-        public void RefreshGroupDetailView()
-        {
-            if (app.CurrentViewName == DetailView) app.ShowView(DetailView);
-        }
+        public void RefreshGroupDetailView() => RefreshDetailView();
     }
 }
