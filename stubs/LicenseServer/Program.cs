@@ -12,10 +12,11 @@ namespace LicenseServer
     {
         public static void Main()
         {
+            string url = ConfigurationManager.AppSettings["LicenseServerUrl"];
             HttpListener listener = new HttpListener();
-            listener.Prefixes.Add(ConfigurationManager.AppSettings["LicenseServerUrl"]);
+            listener.Prefixes.Add(url);
             listener.Start();
-            Console.WriteLine("Licence server stand-in listening on " + ConfigurationManager.AppSettings["LicenseServerUrl"]);
+            Console.WriteLine("Licence server stand-in listening on " + url);
             while (true)
             {
                 Refuse(listener.GetContext(), Console.Out);
