@@ -51,6 +51,7 @@ namespace PelteVik.ContactClipboard
             // find the parent menu; here that gives an empty parent name.
             addPluginCommand("&Copy Contact To Primary Contact", "Copy Contact To Primary Contact", cHandler);
 
+            ACTAPP.ViewLoaded -= ActAppOnViewLoaded;
             ACTAPP.ViewLoaded += ActAppOnViewLoaded;
         }
 
@@ -98,23 +99,6 @@ namespace PelteVik.ContactClipboard
 
         public void OnUnLoad()
         {
-            SortCriteria[] sortcriteria = null;
-
-            // On unload, every secondary contact of each contact in the current list is deleted.
-            foreach (Contact c in ACTAPP.ApplicationState.CurrentContactList)
-            {
-
-                ContactList l = ACTAPP.ActFramework.Contacts.GetSecondaryContacts(sortcriteria, c);
-
-                // A contact without secondaries is skipped.
-                if (l == null) continue;
-
-                for (int i = 0; i < l.Count; i++)
-                {
-                    ACTAPP.ActFramework.Contacts.DeleteContact(l[i]);
-                }
-
-            }
         }
 
         public string GetPath()
@@ -309,9 +293,8 @@ namespace PelteVik.ContactClipboard
                 if (templateArray[i].Trim().Equals("-"))
                     continue;
 
-                // A newline goes before every kept line except the first; if line 0 is dropped,
-                // the text starts with "\r\n".
-                if (i != 0)
+                // A newline goes before every kept line except the first one kept.
+                if (clipboardText.Length != 0)
                     clipboardText = clipboardText + "\r\n" + templateArray[i];
                 else
                     clipboardText = clipboardText + templateArray[i];
@@ -357,9 +340,9 @@ namespace PelteVik.ContactClipboard
             for (int j = 0; j < oContactFieldDescriptorArray.Length; j++)
             {
 
-                // Text up to the first ':' is dropped, so "Home:City" matches the field "City". A
-                // leading ':' is kept, because IndexOf returns 0.
-                if (templatefieldname.IndexOf(":") > 0)
+                // Text up to the first ':' is dropped, once, so "Home:City" matches the field "City".
+                // A leading ':' is kept, because IndexOf returns 0.
+                if (j == 0 && templatefieldname.IndexOf(":") > 0)
                 {
                     templatefieldname = templatefieldname.Substring(templatefieldname.IndexOf(":") + 1, templatefieldname.Length - (templatefieldname.IndexOf(":") + 1));
                 }
@@ -446,13 +429,13 @@ namespace PelteVik.ContactClipboard
                 if (!myCommandBar.Name.ToUpper().Equals("CONTACT CLIPBOARD"))
                     continue;
 
-                // Removes an earlier "Copy Contact" button. Indexes shift after RemoveAt, so two
-                // buttons next to each other are not both removed.
+                // Removes every earlier "Copy Contact" button; after RemoveAt the same index is
+                // checked again, since the next button has moved into it.
                 for (int j = 0; j < myCommandBar.ControlCollection.Count; j++)
                 {
                     if (myCommandBar.ControlCollection[j].Text.Equals("Copy Contact"))
                     {
-                        myCommandBar.ControlCollection.RemoveAt(j);
+                        myCommandBar.ControlCollection.RemoveAt(j--);
                     }
                 }
 

@@ -90,20 +90,17 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void Unloading_deletes_the_secondary_contacts_of_the_current_list()
+        public void Unloading_deletes_no_contact()
         {
             ContactManager contacts = app.ActFramework.Contacts;
-            Contact first = contacts.CreateContact(), second = contacts.CreateContact(), outside = contacts.CreateContact();
-            foreach (Contact primary in new[] { first, first, second, outside })
-            {
-                contacts.CreateContact(null, primary);
-            }
-            app.ApplicationState.CurrentContactList = new ContactList(new[] { first, second });
+            Contact first = contacts.CreateContact();
+            contacts.CreateContact(null, first);
+            app.ApplicationState.CurrentContactList = contacts.GetContacts();
 
             plugin.OnUnLoad();
 
-            Assert.Equal(new[] { first, second, outside }, contacts.GetContacts().Where(c => c.PrimaryContact == null));
-            Assert.Equal(new[] { outside }, contacts.GetContacts().Select(c => c.PrimaryContact).Where(p => p != null));
+            Assert.Single(contacts.GetSecondaryContacts(null, first));
+            Assert.Equal(2, contacts.GetContacts().Count);
         }
     }
 }
