@@ -99,7 +99,8 @@ namespace PelteVik.Notes2History
 
         public void OnUnLoad()
         {
-
+            _actApp.AfterLogon -= _actApp_AfterLogon;
+            _actApp.BeforeLogoff -= _actApp_BeforeLogoff;
         }
 
         #region Methods
@@ -193,7 +194,6 @@ namespace PelteVik.Notes2History
                         }
 
                         cbMenuBar.ControlCollection.RemoveAt(menuIndex);
-                        menuIndex++;
                     }
 
                     cbMenuBar.ControlCollection.Add(btnPluginMenu);
