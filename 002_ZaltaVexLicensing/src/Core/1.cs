@@ -95,7 +95,7 @@ namespace ZaltaVex.Licensing.Core
                 ParameterInfo[] parameters = info.GetParameters();
                 // Only a constructor with exactly seven parameters of these types, in this order,
                 // is used.
-                if (((parameters != null) && (parameters.Length == 7)) && (((parameters[0].ParameterType == typeof(byte[])) && (parameters[1].ParameterType == typeof(CipherMode))) && ((parameters[2].ParameterType == typeof(byte[])) && (parameters[3].ParameterType == typeof(int)))) && (((parameters[4].ParameterType == typeof(int)) && (parameters[5].ParameterType == typeof(PaddingMode))) && (parameters[6].ParameterType.ToString() == "System.Security.Cryptography.ICryptoTransform")))
+                if (((parameters != null) && (parameters.Length == 7)) && (((parameters[0].ParameterType == typeof(byte[])) && (parameters[1].ParameterType == typeof(CipherMode))) && ((parameters[2].ParameterType == typeof(byte[])) && (parameters[3].ParameterType == typeof(int)))) && (((parameters[4].ParameterType == typeof(int)) && (parameters[5].ParameterType == typeof(PaddingMode))) && (parameters[6].ParameterType.ToString() == "System.Security.Cryptography.RijndaelManagedTransformMode")))
                 {
                     return (info.Invoke(new object[] { rgbKey, mode, rgbIV, base.BlockSizeValue, feedBackSize, base.PaddingValue, encryptDecrypt }) as ICryptoTransform);
                 }
@@ -192,8 +192,19 @@ namespace ZaltaVex.Licensing.Core
                 {
                     GC.KeepAlive(Marshal.GetLastWin32Error());
                 }
-                // Frees the recipient buffer allocated above.
+                // Frees the recipient and attachment buffers allocated above, with their strings.
+                Marshal.DestroyStructure(message.Recipients, typeof(MapiNative.MapiRecipient));
                 Marshal.FreeHGlobal(message.Recipients);
+                if (message.Files != IntPtr.Zero)
+                {
+                    Marshal.DestroyStructure(message.Files, typeof(MapiNative.MapiFile));
+                    Marshal.FreeHGlobal(message.Files);
+                }
+                // A nonzero MAPI code means the user cancelled or the mail was not sent.
+                if (result != 0)
+                {
+                    return false;
+                }
             }
             catch (COMException)
             {

@@ -43,7 +43,8 @@ namespace ZaltaVex.Licensing.Core {
 			if (this.Culture != null && this.Culture.ToLower() != "neutral") {
 				an.CultureInfo = new System.Globalization.CultureInfo(this.Culture);
 			}
-			if (this.PublicKeyToken != null) {
+			// "null" in any letter case means no token, so the token stays unset.
+			if (this.PublicKeyToken != null && this.PublicKeyToken.ToLower() != "null") {
 				// The token must be even-length hex, two digits per byte, with at most 16 digits.
 				// For example, "0a1b" fills bytes 0 and 1.
 				Byte[] keyToken = new Byte[8];

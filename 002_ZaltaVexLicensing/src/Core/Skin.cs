@@ -61,8 +61,13 @@ namespace ZaltaVex.Licensing.Core
 			this._edgeScalingRight = skin._edgeScalingRight;
 			this._edgeScalingTop = skin._edgeScalingTop;
 			this._edgeTopHeight = skin._edgeTopHeight;
-			// The bitmap reference is shared with the source skin, not cloned.
+			// The bitmap references are shared with the source skin, not cloned.
 			this._image = skin._image;
+			this._imageEncoding = skin._imageEncoding;
+			this._imageUrl = skin._imageUrl;
+			this._flatImage = skin._flatImage;
+			this._textOffsetX = skin._textOffsetX;
+			this._textOffsetY = skin._textOffsetY;
 			this._textColor = skin._textColor;
 			this._shadow.Changed -= _Shadow_Changed;
 			this._shadow = new DropShadow(skin.Shadow);
@@ -428,7 +433,7 @@ namespace ZaltaVex.Licensing.Core
 					writer.WriteAttributeString("downtext-deltay", _downTextDeltaY.ToString());
 
 
-				if (_imageEncoding != null || _imageUrl != null)
+				if (_image != null || _imageEncoding != null || _imageUrl != null)
 				{
 					// Write Opening Tag
 					writer.WriteStartElement("image");
@@ -469,7 +474,7 @@ namespace ZaltaVex.Licensing.Core
 		}
 		public bool ShouldSerialize(bool includeChildren)
 		{
-			// A bitmap counts only through its encoding or URL, not through _image alone.
+			// A bitmap counts, whether it came from an encoding, a URL or the Image property.
 			if (_textColor != Color.Black ||
 				_edgeLeftWidth != 1 ||
 				_edgeRightWidth != 1 ||
@@ -484,6 +489,7 @@ namespace ZaltaVex.Licensing.Core
 				_textOffsetY != 0 ||
 				_downTextDeltaX != 1 ||
 				_downTextDeltaY != 1 ||
+				_image != null ||
 				_imageEncoding != null ||
 				_imageUrl != null)
 				return true;
@@ -595,6 +601,8 @@ namespace ZaltaVex.Licensing.Core
 			}
 			// Advance to Child
 			reader.Read();
+			// A shadow child, if any, loads over the defaults.
+			_shadow.Reset();
 			
 			// Read Content
 			while (!reader.EOF)
@@ -629,12 +637,10 @@ namespace ZaltaVex.Licensing.Core
 							_imageEncoding = reader.ReadString();
 							// Advance to Parent
 							reader.Read();
-							using (MemoryStream gifStream = new MemoryStream(Convert.FromBase64String(_imageEncoding)))
-							{
-								_image = System.Drawing.Image.FromStream(gifStream) as System.Drawing.Bitmap;
-							}
-							// Advance to Parent
-							reader.Read();
+							// The bitmap reads from its stream for as long as it lives, so the stream
+							// stays open.
+							MemoryStream gifStream = new MemoryStream(Convert.FromBase64String(_imageEncoding));
+							_image = System.Drawing.Image.FromStream(gifStream) as System.Drawing.Bitmap;
 						}
 					}
 					else if (reader.Name == "shadow")

@@ -43,7 +43,7 @@ namespace ZaltaVex.Licensing.Core {
 				return -1;
 			}
 			if (yName.CultureInfo == null) {
-				return 1;
+				return xName.CultureInfo == null ? 0 : 1;
 			}
 			string xCulture = xName.CultureInfo.Name;
 			string yCulture = yName.CultureInfo.Name;

@@ -323,7 +323,7 @@ namespace ZaltaVex.Licensing.Core
 							switch (v)
 							{
 								case "Critical":
-									this.Icon = Images.BigInfo_png; break;
+									this.Icon = Images.BigError_png; break;
 								case "Warning":
 									this.Icon = Images.BigWarning_png; break;
 								default:

@@ -367,7 +367,7 @@ namespace ZaltaVex.Licensing.Core{
             }
             set
             {
-                string res = default(string);
+                string res = value;
                 // Null, empty and whitespace-only values are all treated as blank. For example, "
                 // " is replaced by the same braced GUID string that WriteHtml passes to atz.
                 if (((value == null) 
@@ -519,7 +519,7 @@ namespace ZaltaVex.Licensing.Core{
         {
             try
             {
-                this.ComType.InvokeMember(""+@"GoHome"+@"", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
+                this.ComType.InvokeMember(""+@"StopDownload"+@"", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
                                 | global::System.Reflection.BindingFlags.InvokeMethod), null, this.Ocx, new object[0]);
             }
             catch (global::System.Exception)
@@ -537,7 +537,7 @@ namespace ZaltaVex.Licensing.Core{
         
         public void PrintSilently()
         {
-            this.Print(false);
+            this.Print(true);
         }
         /// <summary>
         /// Four arguments are passed: the command and the option as integers, then Missing.Value

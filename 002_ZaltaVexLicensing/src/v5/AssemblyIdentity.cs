@@ -79,13 +79,13 @@ namespace ZaltaVex.Licensing.v5
             an.Version = version;
             if (null != culture)
             {
-                // This compares case-sensitively, so only "Neutral" is skipped; other spellings go
-                // to CultureInfo.
-                if (Culture != "Neutral")
+                // "neutral" in any letter case means no culture, so CultureInfo stays unset.
+                if (Culture.ToLower() != "neutral")
                     an.CultureInfo = new CultureInfo(Culture);
             }
 
-            if (null != publicKeyToken)
+            // "null" in any letter case means no token, so the token stays unset.
+            if (null != publicKeyToken && publicKeyToken.ToLower() != "null")
             {
                 // The token is read as hex pairs into a fixed 8-byte buffer, so "b77a5c561934e089"
                 // fills bytes 0 to 7 in order. A string shorter than 16 characters leaves the

@@ -54,6 +54,7 @@ namespace ZaltaVex.Licensing.v5
                     failure = x;
                 }
             });
+            thread.SetApartmentState(System.Threading.ApartmentState.STA);
             thread.Start();
             thread.Join();
             if (null != failure)

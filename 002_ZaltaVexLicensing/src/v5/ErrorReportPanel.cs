@@ -291,7 +291,7 @@ namespace ZaltaVex.Licensing.v5
             this.CopyLinkLabel.TextOffset = new Point(0, -2);
             this.CopyLinkLabel.ThemeFont = ThemeFont.Medium;
             this.CopyLinkLabel.Url = "about:blank";
-            this.CopyLinkLabel.Click += new EventHandler(CopyReport);
+            this.HelpLinkLabel.Click += new EventHandler(CopyReport);
             // 
             // HelpLinkLabel
             // 

@@ -150,12 +150,21 @@ namespace ZaltaVex.Licensing.v5
                 // The last Win32 error is captured right after the call, before any other interop
                 // call can overwrite it.
                 int hr = Marshal.GetHRForLastWin32Error();
-                // Does nothing for a zero result; any nonzero MAPI code is thrown as an exception.
+                // Throws only for a negative code; a positive MAPI code (the user cancelled, or the
+                // mail program failed) is returned as false below, once the buffers are freed.
                 Marshal.ThrowExceptionForHR(result);
                 if (0 != hr)
                     Marshal.ThrowExceptionForHR(Marshal.GetLastWin32Error());
 
+                Marshal.DestroyStructure(message.Recipients, typeof(MapiNative.MapiRecipient));
                 Marshal.FreeHGlobal(message.Recipients);
+                if (IntPtr.Zero != message.Files)
+                {
+                    Marshal.DestroyStructure(message.Files, typeof(MapiNative.MapiFile));
+                    Marshal.FreeHGlobal(message.Files);
+                }
+                if (0 != result)
+                    return false;
             }
             catch(COMException)
             {

@@ -192,8 +192,8 @@ namespace ZaltaVex.Licensing.v5 {
 			if (this.Arguments != null) {
 				for (int i = 0; i < this.Arguments.Length; i++) {
 					// Argument 0 is stored under "0", argument 1 under "1", and so on; a null
-					// argument is stored as a null value. These entries are added on every call.
-					this.Details.Add (Convert.ToString (i), this.Arguments[i] == null ? null : this.Arguments[i].ToString ());
+					// argument is stored as a null value. Each call replaces the entries it made before.
+					this.Details.Set (Convert.ToString (i), this.Arguments[i] == null ? null : this.Arguments[i].ToString ());
 				}
 			}
 		}
