@@ -45,10 +45,7 @@ namespace Act.UI.Core
 
         public void Add(CommandBarControl control) => controls.Add(control);
 
-        public void RemoveAt(int index)
-        {
-            if (index >= 0 && index < controls.Count) controls.RemoveAt(index);
-        }
+        public void RemoveAt(int index) => controls.RemoveAt(index);
 
         static CommandBarControl Find(IEnumerable<CommandBarControl> controls, string name)
         {
