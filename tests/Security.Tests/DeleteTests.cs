@@ -10,7 +10,7 @@ using Xunit;
 namespace Security.Tests
 {
     /// <summary>
-    /// DeleteCompanies (005) and DeleteGroups (006): their prompts are hidden strings, so the tests call the
+    /// DeleteCompanies and DeleteGroups: their prompts are hidden strings, so the tests call the
     /// deletion that runs after them.
     /// </summary>
     public class DeleteTests

@@ -31,7 +31,7 @@ namespace Security.Tests
             Assert.Empty(app.RegisteredCommands);
             Assert.Empty(app.Explorer.CommandBarCollection["Tools"].ControlCollection[""].SubItems);
             Assert.Empty(app.Explorer.CommandBarCollection["MainMenuCaption"].ControlCollection[""].SubItems);
-            // 005 and 006 name the command that logoff revokes by a hidden string.
+            // The DeleteCompanies add-ins name the command that logoff revokes by a hidden string.
             if (hiddenStrings)
                 Assert.Throws<NotSupportedException>(app.Logoff);
             else
