@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Act.Framework.Groups;
-using Act.Shared.Collections;
 using Act.UI;
 using Shared.Licensing;
 
@@ -58,8 +57,8 @@ namespace Norreren.DeleteCompanies
                 RemoveMenuItem(command);
             }
 
-            Act.UI.Core.CommandBarControl parent = (Act.UI.Core.CommandBarControl)GetMenuControls()[GetParentName(command)];
-            Act.UI.Core.CommandBarButton button = new Act.UI.Core.CommandBarButton(caption, caption, (EventHandler)null, command, (System.Drawing.Image)null, (System.Drawing.Image)null);
+            Act.UI.Core.CommandBarControl parent = GetMenuControls()[GetParentName(command)];
+            Act.UI.Core.CommandBarButton button = new Act.UI.Core.CommandBarButton(caption, caption, null, command, null, null);
             button.DisplayStyle = default(Act.UI.Core.CommandBarControl.ItemDisplayStyle);
             // The command is registered before the button is attached, so the button never points
             // at an unregistered command.
@@ -83,17 +82,14 @@ namespace Norreren.DeleteCompanies
         {
             // The command is revoked before its control is detached from the parent menu.
             application.RevokeCommand(command);
-            Act.UI.Core.CommandBarControl control = (Act.UI.Core.CommandBarControl)GetMenuControls()[command];
-            Act.UI.Core.CommandBarControl parent = (Act.UI.Core.CommandBarControl)GetMenuControls()[GetParentName(command)];
+            Act.UI.Core.CommandBarControl control = GetMenuControls()[command];
+            Act.UI.Core.CommandBarControl parent = GetMenuControls()[GetParentName(command)];
             parent.RemoveSubItem(control);
         }
 
         private Act.UI.Core.CommandBarControls GetMenuControls()
         {
-            Act.UI.Core.Explorer explorer = (Act.UI.Core.Explorer)application.Explorer;
-            Act.UI.Core.CommandBars commandBars = (Act.UI.Core.CommandBars)explorer.CommandBarCollection;
-            Act.UI.Core.CommandBar commandBar = (Act.UI.Core.CommandBar)commandBars[GetString(548)];
-            return (Act.UI.Core.CommandBarControls)commandBar.ControlCollection;
+            return application.Explorer.CommandBarCollection[GetString(548)].ControlCollection;
         }
 
         private void DeleteGroups(string command)
@@ -107,8 +103,7 @@ namespace Norreren.DeleteCompanies
             // listed groups.
             DialogResult deleteSubGroups = MessageBox.Show(GetString(758), GetString(708), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
 
-            ActApplicationState applicationState = (ActApplicationState)application.ApplicationState;
-            GroupList groups = (GroupList)applicationState.CurrentGroupList;
+            GroupList groups = (GroupList)application.ApplicationState.CurrentGroupList;
             // With no current group list, the user is told so and nothing is deleted.
             if (groups == null)
             {
@@ -121,12 +116,10 @@ namespace Norreren.DeleteCompanies
                 DeleteGroup(group, deleteSubGroups);
             }
 
-            UIGroupManager groupManager = (UIGroupManager)application.UIGroupManager;
-            groupManager.ShowDetailView();
+            application.UIGroupManager.ShowDetailView();
             // The manager is fetched again after ShowDetailView before the detail view is
             // refreshed.
-            groupManager = (UIGroupManager)application.UIGroupManager;
-            groupManager.RefreshGroupDetailView();
+            application.UIGroupManager.RefreshGroupDetailView();
 
             MessageBox.Show(GetString(978), GetString(708), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         }
@@ -142,7 +135,7 @@ namespace Norreren.DeleteCompanies
             // bottom-up and the parent is removed last.
             if (deleteSubGroups == DialogResult.Yes)
             {
-                GroupList subGroups = (GroupList)application.ActFramework.Groups.GetSubGroups(group, (SortCriteria[])null);
+                GroupList subGroups = (GroupList)application.ActFramework.Groups.GetSubGroups(group, null);
                 if (subGroups != null && subGroups.Count > 0)
                 {
                     foreach (Group subGroup in subGroups)

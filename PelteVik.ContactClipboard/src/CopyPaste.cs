@@ -31,10 +31,10 @@ namespace PelteVik.ContactClipboard
             {
                 // Licence check runs on every logon; if not activated or if it throws, no command,
                 // button or view hook is added for this session.
-                object oquickLicense = QLicenseManager.GetInstance;
-                ((QLicenseManager)oquickLicense).Initialize();
+                QLicenseManager license = QLicenseManager.GetInstance;
+                license.Initialize();
 
-                if (!((QLicenseManager)oquickLicense).IsActivated)
+                if (!license.IsActivated)
                 {
                     return;
                 }
@@ -46,10 +46,9 @@ namespace PelteVik.ContactClipboard
             }
 
             //Add command to menu bar
-            Act.UI.CommandHandler cHandler = PasteCommand;
             // The command name must contain '&', because getParentName cuts at its last '&' to
             // find the parent menu; here that gives an empty parent name.
-            addPluginCommand("&Copy Contact To Primary Contact", "Copy Contact To Primary Contact", cHandler);
+            addPluginCommand("&Copy Contact To Primary Contact", "Copy Contact To Primary Contact", PasteCommand);
 
             ACTAPP.ViewLoaded -= ActAppOnViewLoaded;
             ACTAPP.ViewLoaded += ActAppOnViewLoaded;
@@ -68,13 +67,13 @@ namespace PelteVik.ContactClipboard
             blnExecuted = false;
         }
 
-        public void OnLoad(ActApplication e)
+        public void OnLoad(ActApplication actApplication)
         {
 
-            e.AfterLogon += ActAppOnAfterLogon;
-            e.BeforeLogoff += ActAppOnBeforeLogoff;
+            actApplication.AfterLogon += ActAppOnAfterLogon;
+            actApplication.BeforeLogoff += ActAppOnBeforeLogoff;
 
-            ACTAPP = e;
+            ACTAPP = actApplication;
         }
 
         void ActAppOnViewLoaded(object sender, ViewEventArgs e)
@@ -333,9 +332,7 @@ namespace PelteVik.ContactClipboard
 
         private ContactFieldDescriptor GetContactFieldDescriptorFromTemplate(string templatefieldname)
         {
-            ContactFieldDescriptor[] oContactFieldDescriptorArray = null;
-
-            oContactFieldDescriptorArray = (ContactFieldDescriptor[])ACTAPP.ActFramework.Contacts.GetContactFieldDescriptors();
+            ContactFieldDescriptor[] oContactFieldDescriptorArray = (ContactFieldDescriptor[])ACTAPP.ActFramework.Contacts.GetContactFieldDescriptors();
 
             for (int j = 0; j < oContactFieldDescriptorArray.Length; j++)
             {
@@ -359,9 +356,7 @@ namespace PelteVik.ContactClipboard
             return null;
         }
 
-        private void addPluginCommand(String commandName, String commandText, 
-            
-            Act.UI.CommandHandler cHandler)
+        private void addPluginCommand(String commandName, String commandText, Act.UI.CommandHandler commandHandler)
         {
             // An existing entry of the same name is removed first, so repeated logons do not add
             // duplicates.
@@ -371,23 +366,21 @@ namespace PelteVik.ContactClipboard
             }
 
             CommandBarButton newCommandBarButton = 
-                new CommandBarButton(commandText, commandText, 
-                (EventHandler)null, commandName, (System.Drawing.Image)null, (System.Drawing.Image)null);
+                new CommandBarButton(commandText, commandText, null, commandName, null, null);
 
             newCommandBarButton.Icon = Resources.paste_32;
 
             newCommandBarButton.DisplayStyle = CommandBarControl.ItemDisplayStyle.Default;
 
             // Registered in memory only, so it must be registered again on each logon.
-            ACTAPP.RegisterCommand(commandName, new Act.UI.CommandHandler(cHandler.Invoke), Act.UI.RegisterType.InMemory);
+            ACTAPP.RegisterCommand(commandName, commandHandler, Act.UI.RegisterType.InMemory);
             
             ACTAPP.Explorer.CommandBarCollection["Tools"].ControlCollection[getParentName(commandName)].AddSubItem(newCommandBarButton);
         }
 
         private bool commandBarControlExists(string commandText)
         {
-            return (ACTAPP.Explorer.CommandBarCollection["Tools"].ControlCollection
-[commandText] != null);
+            return (ACTAPP.Explorer.CommandBarCollection["Tools"].ControlCollection[commandText] != null);
         }
 
         private String getParentName(string commandText)
@@ -397,11 +390,9 @@ namespace PelteVik.ContactClipboard
 
         private void removePluginCommand(string commandText)
         {
-            CommandBarControl commandBarToRemove;
-
             ACTAPP.RevokeCommand(commandText);
 
-            commandBarToRemove = ACTAPP.Explorer.CommandBarCollection["Tools"].ControlCollection[commandText];
+            CommandBarControl commandBarToRemove = ACTAPP.Explorer.CommandBarCollection["Tools"].ControlCollection[commandText];
 
             ACTAPP.Explorer.CommandBarCollection["Tools"].ControlCollection[getParentName(commandText)].RemoveSubItem(commandBarToRemove);
         }
@@ -410,7 +401,7 @@ namespace PelteVik.ContactClipboard
         {
             CommandBarButton newCommandBarButton =
                 new CommandBarButton(buttonText, toolTip,
-                clickHandler, "ContactClipboard.Copy", (System.Drawing.Image)null, (System.Drawing.Image)null);
+                clickHandler, "ContactClipboard.Copy", null, null);
 
             newCommandBarButton.Icon = Resources.paste_32;
 

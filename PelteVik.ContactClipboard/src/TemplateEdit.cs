@@ -21,7 +21,7 @@ namespace PelteVik.ContactClipboard
         string[] fieldArray;
         string[] valueArray;
 
-        string templeEdit;
+        string templateText;
 
         private void TemplateEdit_Load(object sender, EventArgs e)
         {
@@ -40,7 +40,7 @@ namespace PelteVik.ContactClipboard
             valueArray = new string[templateArray.Length];
 
 
-            string tValue;
+            string fieldName;
             string fieldAndValue;
 
             //split array
@@ -49,10 +49,10 @@ namespace PelteVik.ContactClipboard
 
                 fieldAndValue = templateArray[i];
                 //Get the field name
-                tValue = fieldAndValue.ToString().Substring(0, fieldAndValue.IndexOf("<") < 0 ? fieldAndValue.Length : fieldAndValue.IndexOf("<")).Trim();
+                fieldName = fieldAndValue.Substring(0, fieldAndValue.IndexOf("<") < 0 ? fieldAndValue.Length : fieldAndValue.IndexOf("<")).Trim();
 
                 
-                fieldArray[i] = tValue;
+                fieldArray[i] = fieldName;
 
                 //Get the text inside the angle brackets
 
@@ -64,10 +64,10 @@ namespace PelteVik.ContactClipboard
                 {
                     //Get the javascript value
                     evalThis = fieldAndValue.Substring(fieldAndValue.IndexOf("#!") + 2, (fieldAndValue.IndexOf("!#") - (fieldAndValue.IndexOf("#!") + 2)));
-                        // tValue is cut before the first '<', so IndexOf("<") is -1 and the label
-                        // branch is always taken.
-                        if (tValue.IndexOf("<") != 0)
-                    valueArray[i] = tValue + ": Value?";
+                    // fieldName is cut before the first '<', so IndexOf("<") is -1 and the label
+                    // branch is always taken.
+                    if (fieldName.IndexOf("<") != 0)
+                        valueArray[i] = fieldName + ": Value?";
                     else valueArray[i] = "Value?";
                     
 
@@ -84,12 +84,12 @@ namespace PelteVik.ContactClipboard
 
             for (int i = 0; i < fieldArray.Length; i++)
             {
-                // templeEdit starts as null; += treats null as empty, so the first line has no
+                // templateText starts as null; += treats null as empty, so the first line has no
                 // stray text.
-                templeEdit += fieldArray[i] + valueArray[i] + Environment.NewLine;
+                templateText += fieldArray[i] + valueArray[i] + Environment.NewLine;
             }
 
-            TemplateBox.Text = templeEdit;
+            TemplateBox.Text = templateText;
             
         }
 

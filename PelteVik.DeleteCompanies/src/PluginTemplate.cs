@@ -1,7 +1,8 @@
 using System;
 using System.Windows.Forms;
 
-using Shared.Licensing; using System.Runtime.CompilerServices;
+using Shared.Licensing;
+using System.Runtime.CompilerServices;
 
 namespace PelteVik.DeleteCompanies
 {
@@ -15,14 +16,14 @@ namespace PelteVik.DeleteCompanies
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void OnLoad(Act.UI.ActApplication e) {
-            m_actApplication = e;
-            e.AfterLogon += new EventHandler(e_AfterLogon);
-            e.BeforeLogoff += new EventHandler(e_BeforeLogoff);
+        public void OnLoad(Act.UI.ActApplication actApplication) {
+            m_actApplication = actApplication;
+            actApplication.AfterLogon += new EventHandler(actApplication_AfterLogon);
+            actApplication.BeforeLogoff += new EventHandler(actApplication_BeforeLogoff);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void e_AfterLogon(object e, EventArgs o)
+        private void actApplication_AfterLogon(object sender, EventArgs e)
         {
             try
             {
@@ -42,7 +43,7 @@ namespace PelteVik.DeleteCompanies
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void e_BeforeLogoff(object e, EventArgs o)
+        private void actApplication_BeforeLogoff(object sender, EventArgs e)
         {
             // Revoked at logoff so the next logon can register the command afresh.
             RevokeCommand(GetResourceString(238));
@@ -72,7 +73,7 @@ namespace PelteVik.DeleteCompanies
 
             // The parent menu item's name is the command name up to its last separator; a name
             // without that separator makes Substring throw.
-            var parentControl = this.m_actApplication.Explorer.CommandBarCollection[GetResourceString(434)].ControlCollection[commandParse(commandName)];
+            var parentControl = this.m_actApplication.Explorer.CommandBarCollection[GetResourceString(434)].ControlCollection[GetParentName(commandName)];
 
             var cmdItem = new Act.UI.Core.CommandBarButton(caption, 
                 caption, null, commandName, null, null);
@@ -80,7 +81,7 @@ namespace PelteVik.DeleteCompanies
             
             // The command is registered with the application before its button is added to the
             // parent menu.
-            m_actApplication.RegisterCommand(commandName, new Act.UI.CommandHandler(commandHandler), 
+            m_actApplication.RegisterCommand(commandName, commandHandler, 
                 Act.UI.RegisterType.ToolsMenu);
             
             parentControl.AddSubItem(cmdItem);
@@ -93,7 +94,7 @@ namespace PelteVik.DeleteCompanies
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string commandParse(string commandName)
+        private string GetParentName(string commandName)
         {
             return commandName.Substring(0, commandName.LastIndexOf(GetResourceString(468)));
         }
@@ -105,13 +106,11 @@ namespace PelteVik.DeleteCompanies
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RevokeCommand(string commandName)
         {
-            Act.UI.Core.CommandBarControl control = null;
-            
             m_actApplication.RevokeCommand(commandName);
 
-            control = (Act.UI.Core.CommandBarControl)this.m_actApplication.Explorer.CommandBarCollection[GetResourceString(434)].ControlCollection[commandName];
+            Act.UI.Core.CommandBarControl control = this.m_actApplication.Explorer.CommandBarCollection[GetResourceString(434)].ControlCollection[commandName];
 
-            this.m_actApplication.Explorer.CommandBarCollection[GetResourceString(434)].ControlCollection[commandParse(commandName)].RemoveSubItem(control);
+            this.m_actApplication.Explorer.CommandBarCollection[GetResourceString(434)].ControlCollection[GetParentName(commandName)].RemoveSubItem(control);
         }
        
 		

@@ -15,7 +15,7 @@ namespace Security.Tests
             if (strings != null)
             {
                 string caption = (string)Behind.CallStatic(strings, "GetAppString", "Button.Caption");
-                Behind.Call(plugin, "SupportWebsite", caption, Behind.CallStatic(strings, "GetAppString", "Button.Tooltip"), Behind.Handler<CommandHandler>(plugin, "BtnClickHandler"));
+                Behind.Call(plugin, "AddCommand", caption, Behind.CallStatic(strings, "GetAppString", "Button.Tooltip"), Behind.Handler<CommandHandler>(plugin, "BtnClickHandler"));
                 return caption;
             }
             Type resources = plugin.GetType().Assembly.GetType("PelteVik.ElviLin.Properties.Resources");

@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 using Act.UI;
 using Shared.Licensing;
@@ -34,13 +33,13 @@ namespace Norreren.BlankTheContact
              // either way.
              if (license.IsActivated)
                 {
-            SupportWebsite(ResourceManage.GetAppString("Button.Caption"), ResourceManage.GetAppString("Button.Tooltip"), BtnClickHandler);
+            AddCommand(ResourceManage.GetAppString("Button.Caption"), ResourceManage.GetAppString("Button.Tooltip"), BtnClickHandler);
             }
         }
 
         void actApplication_BeforeLogoff(object sender, EventArgs e)
         {
-            RemoveWebsite(ResourceManage.GetAppString("Button.Caption"));
+            RemoveCommand(ResourceManage.GetAppString("Button.Caption"));
             // The lists are cleared on logoff so a later user does not see the previous user's
             // teams and selections.
             if (_aclWindow != null)
@@ -54,47 +53,44 @@ namespace Norreren.BlankTheContact
 
 
         #region 把该功能添加到CRM主窗口的命令栏上
-        private void SupportWebsite(string name, string description, CommandHandler handle)
+        private void AddCommand(string name, string description, CommandHandler handler)
         {
             // Removing any existing button first stops a second logon from adding a duplicate
             // command.
-            if (IsWebsiteSupported(name))
+            if (CommandExists(name))
             {
-                RemoveWebsite(name);
+                RemoveCommand(name);
             }
             // The Tools submenu is looked up by the caption prefix, so the new button and its
             // removal both depend on that parent entry existing.
-            CommandBarControl menu = actApplication.Explorer.CommandBarCollection["Tools"].ControlCollection[GetEmailWebName(name)];
-            CommandBarButton viewsButton = new CommandBarButton(description, description, (EventHandler)null, name, (Image)null, (Image)null);
-            viewsButton.DisplayStyle = CommandBarControl.ItemDisplayStyle.TextOnly;
-            actApplication.RegisterCommand(name, new CommandHandler(handle), RegisterType.Both);
-            menu.AddSubItem(viewsButton);
+            CommandBarControl menu = actApplication.Explorer.CommandBarCollection["Tools"].ControlCollection[GetParentMenuName(name)];
+            CommandBarButton button = new CommandBarButton(description, description, null, name, null, null);
+            button.DisplayStyle = CommandBarControl.ItemDisplayStyle.TextOnly;
+            actApplication.RegisterCommand(name, handler, RegisterType.Both);
+            menu.AddSubItem(button);
          }
 
-        private bool IsWebsiteSupported(string name)
+        private bool CommandExists(string name)
         {
             return actApplication.Explorer.CommandBarCollection["Tools"].ControlCollection[name] != null;
         }
 
-        private string GetEmailWebName(string name)
+        private string GetParentMenuName(string name)
         {
-            
             // The caption must contain the Mail.Name string; the menu name is the text before its
             // last occurrence. If it is absent LastIndexOf returns -1 and Substring throws.
             return name.Substring(0, name.LastIndexOf(ResourceManage.GetAppString("Mail.Name")));
         }
 
-        private void RemoveWebsite(string name)
+        private void RemoveCommand(string name)
         {
                 actApplication.RevokeCommand(name);
 
-                CommandBarControl commandBarButton = null;
-
-                commandBarButton = (CommandBarControl)actApplication.Explorer.CommandBarCollection["Tools"].ControlCollection[name];
+                CommandBarControl commandBarButton = actApplication.Explorer.CommandBarCollection["Tools"].ControlCollection[name];
 
                 // Removal goes through the parent submenu, not the Tools collection that the
                 // button was looked up in.
-                actApplication.Explorer.CommandBarCollection["Tools"].ControlCollection[GetEmailWebName(name)].RemoveSubItem(commandBarButton);
+                actApplication.Explorer.CommandBarCollection["Tools"].ControlCollection[GetParentMenuName(name)].RemoveSubItem(commandBarButton);
         }
         #endregion
         #region command的处理函数

@@ -25,9 +25,9 @@ namespace PelteVik.BlankTheContact
 
         #region IPlugin Members
 
-        public void OnLoad(ActApplication ActAppCommander)
+        public void OnLoad(ActApplication actApplication)
         {
-            this.actApp = ActAppCommander;
+            this.actApp = actApplication;
 
             actApp.AfterLogon += new EventHandler(ActApp_AfterLogon);
 
@@ -75,58 +75,56 @@ namespace PelteVik.BlankTheContact
 
         }
 
-        private void RegisterBlankTheContact(string name_, string caption_, CommandHandler clickEvent_)
+        private void RegisterBlankTheContact(string name, string caption, CommandHandler clickHandler)
         {
             // A command left over from an earlier logon is removed first, so logging on again does
             // not add a second menu item.
-            if (IsBlankTheContactRegistered(name_))
+            if (IsBlankTheContactRegistered(name))
             {
-                UnregisterBlankTheContact(name_);
+                UnregisterBlankTheContact(name);
             }
 
-            string strOldText = BlankTheContact(name_);
+            string parentMenuName = GetParentMenuName(name);
 
-            CommandBarControl myMenu_ = actApp.Explorer.CommandBarCollection[Resources._whitelister].ControlCollection[strOldText];
+            CommandBarControl parentMenu = actApp.Explorer.CommandBarCollection[Resources._whitelister].ControlCollection[parentMenuName];
 
-            CommandBarButton blankTheContactButton = new CommandBarButton(caption_, caption_, null, name_, null, null);
+            CommandBarButton blankTheContactButton = new CommandBarButton(caption, caption, null, name, null, null);
             blankTheContactButton.DisplayStyle = default(CommandBarControl.ItemDisplayStyle);
             // The command must be registered under the same name the button carries, so that
-            // clicking the button reaches clickEvent_.
-            bool blankTheContactRegistered = actApp.RegisterCommand(name_, clickEvent_, default(RegisterType));
+            // clicking the button reaches clickHandler.
+            actApp.RegisterCommand(name, clickHandler, default(RegisterType));
 
-            myMenu_.AddSubItem(blankTheContactButton);
+            parentMenu.AddSubItem(blankTheContactButton);
 
         }
 
-        private bool IsBlankTheContactRegistered(string name_)
+        private bool IsBlankTheContactRegistered(string name)
         {
-            return actApp.Explorer.CommandBarCollection[Resources._whitelister].ControlCollection[name_] != null;
+            return actApp.Explorer.CommandBarCollection[Resources._whitelister].ControlCollection[name] != null;
         }
 
-        private string BlankTheContact(string name_)
+        private string GetParentMenuName(string name)
         {
-            // Keeps the text of name_ before the last occurrence of Resources._blankTheContact.
-            // When name_ is Resources._blankTheContact itself, the result is an empty string, used
+            // Keeps the text of name before the last occurrence of Resources._blankTheContact.
+            // When name is Resources._blankTheContact itself, the result is an empty string, used
             // as the key of the parent menu. If the marker is absent, LastIndexOf returns -1 and
             // Substring throws.
-            return name_.Substring(0, name_.LastIndexOf(Resources._blankTheContact));
+            return name.Substring(0, name.LastIndexOf(Resources._blankTheContact));
         }
 
-        private void UnregisterBlankTheContact(string name_)
+        private void UnregisterBlankTheContact(string name)
         {
-            CommandBarControl blankTheContactMenu = null;
-
             // The command is revoked before its menu item is looked up and removed from the parent
-            // menu found by BlankTheContact.
-            actApp.RevokeCommand(name_);
-            blankTheContactMenu = (CommandBarControl)actApp.Explorer.CommandBarCollection[Resources._whitelister].ControlCollection[name_];
+            // menu found by GetParentMenuName.
+            actApp.RevokeCommand(name);
+            CommandBarControl blankTheContactMenu = actApp.Explorer.CommandBarCollection[Resources._whitelister].ControlCollection[name];
 
-            string strOldText = BlankTheContact(name_);
-            actApp.Explorer.CommandBarCollection[Resources._whitelister].ControlCollection[strOldText].RemoveSubItem(blankTheContactMenu);
+            string parentMenuName = GetParentMenuName(name);
+            actApp.Explorer.CommandBarCollection[Resources._whitelister].ControlCollection[parentMenuName].RemoveSubItem(blankTheContactMenu);
 
         }
 
-        private void BlankTheContactMenu_Click(string _event)
+        private void BlankTheContactMenu_Click(string commandName)
         {
             // One window is reused across clicks and is only recreated after it has been disposed.
             if (win == null || win.IsDisposed)

@@ -64,9 +64,9 @@ namespace PelteVik.Notes2History
                     });
                 }
             }
-            catch (Exception c)
+            catch (Exception ex)
             {
-                MessageBox.Show(c.Message);
+                MessageBox.Show(ex.Message);
             }
         }
         void _actApp_ViewLoaded(object sender, ViewEventArgs e)
@@ -116,14 +116,14 @@ namespace PelteVik.Notes2History
 
             // The parent item is found by the key derived from name, not by name itself. Both
             // RegisterMenuCommand and UnRegisterMenuCommand rely on that same mapping.
-            CommandBarControl mi = (CommandBarControl)_actApp.Explorer.CommandBarCollection[MainMenuCaption].ControlCollection[GetMenuNameReference(name)];
+            CommandBarControl parentMenu = _actApp.Explorer.CommandBarCollection[MainMenuCaption].ControlCollection[GetMenuNameReference(name)];
 
-            CommandBarButton mi3 = new CommandBarButton(caption, caption, null, name, null, null);
-            mi3.DisplayStyle = CommandBarControl.ItemDisplayStyle.BlankTextAndImage;
+            CommandBarButton button = new CommandBarButton(caption, caption, null, name, null, null);
+            button.DisplayStyle = CommandBarControl.ItemDisplayStyle.BlankTextAndImage;
             // The command name ties the registered handler to the button created above.
-            _actApp.RegisterCommand(name, menuHandler.Invoke, RegisterType.Command);
+            _actApp.RegisterCommand(name, menuHandler, RegisterType.Command);
 
-            mi.AddSubItem(mi3);
+            parentMenu.AddSubItem(button);
         }
         private bool MenuCommandRegistered(string name)
         {
@@ -134,23 +134,19 @@ namespace PelteVik.Notes2History
             // The name must contain MenuReferenceMap. The text before its last occurrence is the
             // parent menu key, so "FileMenuReferenceMapX" gives "File". If the marker is absent,
             // LastIndexOf returns -1 and Substring throws ArgumentOutOfRangeException.
-            return (string)menuName.Substring(0, menuName.LastIndexOf(MenuReferenceMap));
+            return menuName.Substring(0, menuName.LastIndexOf(MenuReferenceMap));
         }
         private void UnRegisterMenuCommand(string name)
         {
-            CommandBarControl control;
-
             _actApp.RevokeCommand(name);
 
-            control = (CommandBarControl)_actApp.Explorer.CommandBarCollection[MainMenuCaption].ControlCollection[name];
+            CommandBarControl control = _actApp.Explorer.CommandBarCollection[MainMenuCaption].ControlCollection[name];
 
             _actApp.Explorer.CommandBarCollection[MainMenuCaption].ControlCollection[GetMenuNameReference(name)].RemoveSubItem(control);
         }
         private void AddMenuButton(EventHandler onPluginMenu, string caption, string caption2, string iconSource, string pluginCat, string menuBarName)
         {
-            CommandBarButton btnPluginMenu = null;
-
-            btnPluginMenu = new CommandBarButton(caption, caption2, onPluginMenu, pluginCat, null, null);
+            CommandBarButton btnPluginMenu = new CommandBarButton(caption, caption2, onPluginMenu, pluginCat, null, null);
 
             // A null or empty icon name falls back to DefaultIconName.
             if (iconSource == null)
@@ -203,9 +199,9 @@ namespace PelteVik.Notes2History
                     Application.DoEvents();
                 }
             }
-            catch (Exception c)
+            catch (Exception ex)
             {
-                MessageBox.Show(c.Message);
+                MessageBox.Show(ex.Message);
             }
         }
 
