@@ -1,5 +1,5 @@
 namespace ZaltaVex.Licensing.Core{
-    [global::System.Windows.Forms.AxHost.ClsidAttribute(""+@"{8856f961-340a-11d0-a96b-00c04fd705a2}"+@"")]
+    [global::System.Windows.Forms.AxHost.ClsidAttribute("{8856f961-340a-11d0-a96b-00c04fd705a2}")]
     internal sealed partial class BrowserHost : global::System.Windows.Forms.AxHost, IBrowserEvents
     {
         /// <summary>
@@ -48,8 +48,8 @@ namespace ZaltaVex.Licensing.Core{
         static BrowserHost()
         {
             BrowserHost.ProtocolRegistry = new global::System.Collections.Hashtable();
-            BrowserHost.atw(""+@"644B2A12-28EE-43C8-9A9F-6E1547DD7F36"+@"", new PrimaryProtocol());
-            BrowserHost.atw(""+@"F73EEF12-EF2C-4F05-9315-802E41BB5160"+@"", new SecondaryProtocol());
+            BrowserHost.atw("644B2A12-28EE-43C8-9A9F-6E1547DD7F36", new PrimaryProtocol());
+            BrowserHost.atw("F73EEF12-EF2C-4F05-9315-802E41BB5160", new SecondaryProtocol());
         }
         /// <summary>
         /// Returns an HRESULT. The session out value is meaningful only when the result is zero.
@@ -64,7 +64,7 @@ namespace ZaltaVex.Licensing.Core{
         
         /// <summary>Create a new instance of the ActiveX control.</summary>
         public BrowserHost() : 
-                base(""+@"8856F961-340A-11D0-A96B-00C04FD705A2"+@"")
+                base("8856F961-340A-11D0-A96B-00C04FD705A2")
         {
             this.BackgroundImageLayout = global::System.Windows.Forms.ImageLayout.None;
         }
@@ -361,7 +361,7 @@ namespace ZaltaVex.Licensing.Core{
                 }
                 // The call is late-bound through reflection, and a result that is not a string
                 // becomes null.
-                string res = this.ComType.InvokeMember(""+@"LicenseKey"+@"", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
+                string res = this.ComType.InvokeMember("LicenseKey", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
                                 | global::System.Reflection.BindingFlags.GetProperty), null, this.Ocx, new object[0]) as string;
                 return res;
             }
@@ -373,7 +373,7 @@ namespace ZaltaVex.Licensing.Core{
                 if (((value == null) 
                             || (value.Trim().Length == 0)))
                 {
-                    res = ""+@"{84474FF1-4EBB-11D5-A5DF-00508BD16B17}"+@"";
+                    res = "{84474FF1-4EBB-11D5-A5DF-00508BD16B17}";
                 }
                 this.atz(res);
             }
@@ -454,18 +454,18 @@ namespace ZaltaVex.Licensing.Core{
             {
                 this.SelectNextControl(this, true, true, true, true);
             }
-            this.atz(""+@"{84474FF1-4EBB-11D5-A5DF-00508BD16B17}"+@"");
+            this.atz("{84474FF1-4EBB-11D5-A5DF-00508BD16B17}");
             this.ResetDocument();
             // The html text is the single argument to DownloadURL on the object returned by
             // DownloadBuilder. A null object here makes the GetType call below throw
             // NullReferenceException.
-            object document = this.ComType.InvokeMember(""+@"DownloadBuilder"+@"", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
+            object document = this.ComType.InvokeMember("DownloadBuilder", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
                             | global::System.Reflection.BindingFlags.GetProperty), null, this.Ocx, new object[0]);
             System.Type documentType = document.GetType();
-            documentType.InvokeMember(""+@"DownloadURL"+@"", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
+            documentType.InvokeMember("DownloadURL", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
                             | global::System.Reflection.BindingFlags.InvokeMethod), null, document, new object[] {
                         html});
-            documentType.InvokeMember(""+@"Download"+@"", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
+            documentType.InvokeMember("Download", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
                             | global::System.Reflection.BindingFlags.InvokeMethod), null, document, new object[0]);
             this.ResetDocument();
             if (hadFocus)
@@ -481,7 +481,7 @@ namespace ZaltaVex.Licensing.Core{
         {
             try
             {
-                this.ComType.InvokeMember(""+@"StopDownload"+@"", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
+                this.ComType.InvokeMember("StopDownload", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
                                 | global::System.Reflection.BindingFlags.InvokeMethod), null, this.Ocx, new object[0]);
             }
             catch (global::System.Exception)
@@ -493,7 +493,7 @@ namespace ZaltaVex.Licensing.Core{
         {
             try
             {
-                this.ComType.InvokeMember(""+@"GoBack"+@"", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
+                this.ComType.InvokeMember("GoBack", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
                                 | global::System.Reflection.BindingFlags.InvokeMethod), null, this.Ocx, new object[0]);
             }
             catch (global::System.Exception)
@@ -506,7 +506,7 @@ namespace ZaltaVex.Licensing.Core{
         {
             try
             {
-                this.ComType.InvokeMember(""+@"GoForward"+@"", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
+                this.ComType.InvokeMember("GoForward", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
                                 | global::System.Reflection.BindingFlags.InvokeMethod), null, this.Ocx, new object[0]);
             }
             catch (global::System.Exception)
@@ -519,7 +519,7 @@ namespace ZaltaVex.Licensing.Core{
         {
             try
             {
-                this.ComType.InvokeMember(""+@"StopDownload"+@"", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
+                this.ComType.InvokeMember("StopDownload", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
                                 | global::System.Reflection.BindingFlags.InvokeMethod), null, this.Ocx, new object[0]);
             }
             catch (global::System.Exception)
@@ -551,7 +551,7 @@ namespace ZaltaVex.Licensing.Core{
                     ((object)(option)), 
                     global::System.Reflection.Missing.Value, 
                     global::System.Reflection.Missing.Value};
-            this.ComType.InvokeMember(""+@"WinInetDownloadBuilder"+@"", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
+            this.ComType.InvokeMember("WinInetDownloadBuilder", ((global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) 
                             | global::System.Reflection.BindingFlags.InvokeMethod), null, this.Ocx, arguments);
         }
         void IBrowserEvents.adg(string Text)
@@ -662,7 +662,7 @@ namespace ZaltaVex.Licensing.Core{
                 this.RecreateHandle();
             }
         }
-        [global::System.Runtime.InteropServices.GuidAttribute(""+@"12A06489-7498-4492-BB48-12D35A470AE9"+@"")]
+        [global::System.Runtime.InteropServices.GuidAttribute("12A06489-7498-4492-BB48-12D35A470AE9")]
         private sealed partial class ClassFactory : BrowserHost.IComUnknown, BrowserHost.IProtocolInfo
         {
             internal static readonly byte[] ResourceBytes;
@@ -684,9 +684,9 @@ namespace ZaltaVex.Licensing.Core{
                 ppvObject = global::System.IntPtr.Zero;
                 if ((pUnkOuter != global::System.IntPtr.Zero))
                 {
-                    // The value HResultCodes names ErrorAccessDenied (0x80040110) is returned
-                    // whenever an outer unknown is supplied.
-                    return 2147746064u;
+                    // ErrorNoAggregation (0x80040110) is returned whenever an outer unknown is
+                    // supplied.
+                    return HResultCodes.ErrorNoAggregation;
                 }
                 ppvObject = global::System.IntPtr.Zero;
                 if ((riid == typeof(BrowserHost.IProtocolReader).GUID))
@@ -695,17 +695,17 @@ namespace ZaltaVex.Licensing.Core{
                     // The pointer returned here carries a reference that the caller owns and must
                     // release.
                     ppvObject = global::System.Runtime.InteropServices.Marshal.GetComInterfaceForObject(reader, typeof(BrowserHost.IProtocolReader));
-                    return 0u;
+                    return HResultCodes.ResultOk;
                 }
                 // Any interface other than IProtocolReader gets ErrorNoInterface.
-                return 2147500034u;
+                return HResultCodes.ErrorNoInterface;
             }
             /// <summary>
             /// Returns ResultOk without changing any lock count.
             /// </summary>
             public uint LockServer(bool fLock)
             {
-                return 0u;
+                return HResultCodes.ResultOk;
             }
             /// <summary>
             /// Parsing, combining and comparing all decline with ErrorNotSupported, write nothing
@@ -714,19 +714,19 @@ namespace ZaltaVex.Licensing.Core{
             public uint ParseUrl(string pwzUrl, uint ParseAction, uint dwParseFlags, nint pwzResult, uint cchResult, out uint pcchResult, uint dwReserved)
             {
                 pcchResult = 0u;
-                return 2148270097u;
+                return HResultCodes.ErrorNotSupported;
             }
             public uint CombineUrl(string pwzBaseUrl, string pwzRelativeUrl, uint dwCombineFlags, nint pwzResult, uint cchResult, out uint pcchResult, uint dwReserved)
             {
                 pcchResult = 0u;
-                return 2148270097u;
+                return HResultCodes.ErrorNotSupported;
             }
             public uint CompareUrls(string pwzUrl1, string pwzUrl2, uint dwCompareFlags)
             {
-                return 2148270097u;
+                return HResultCodes.ErrorNotSupported;
             }
         }
-        [global::System.Runtime.InteropServices.GuidAttribute(""+@"22F8F04F-556F-4DE5-90D6-C3817ED609E8"+@"")]
+        [global::System.Runtime.InteropServices.GuidAttribute("22F8F04F-556F-4DE5-90D6-C3817ED609E8")]
         private sealed partial class ProtocolReader : global::System.IDisposable, BrowserHost.IProtocolReader
         {
             private BrowserHost.IBindingHostInfo Sink;
@@ -749,11 +749,11 @@ namespace ZaltaVex.Licensing.Core{
             }
             public uint SetProtocolData(nint pProtocolData)
             {
-                return 0u;
+                return HResultCodes.ResultOk;
             }
             public uint ReportResult(uint hrReason, uint dwOptions)
             {
-                return 0u;
+                return HResultCodes.ResultOk;
             }
             /// <summary>
             /// Content is nulled after closing, so repeated calls and later ReadData calls do not
@@ -766,15 +766,15 @@ namespace ZaltaVex.Licensing.Core{
                     this.Content.Close();
                     this.Content = null;
                 }
-                return 0u;
+                return HResultCodes.ResultOk;
             }
             public uint FinishRead()
             {
-                return 0u;
+                return HResultCodes.ResultOk;
             }
             public uint SuspendRead()
             {
-                return 0u;
+                return HResultCodes.ResultOk;
             }
             /// <summary>
             /// Serves at most ReadBuffer.Length bytes per call, so a request for 65536 bytes reads
@@ -788,7 +788,7 @@ namespace ZaltaVex.Licensing.Core{
                 if ((this.Content == null))
                 {
                     pcbRead = 0u;
-                    return 1u;
+                    return HResultCodes.ResultFalse;
                 }
                 // Math.Min works on long here, and the result is at most 8192, so the casts back
                 // to uint and int cannot overflow.
@@ -805,7 +805,7 @@ namespace ZaltaVex.Licensing.Core{
                 if ((pcbRead == 0u))
                 {
                     this.Sink.ReportData(4u, 100u, 100u);
-                    this.Sink.ReportResult(0u, 200u, lg.eaf(14283));
+                    this.Sink.ReportResult(HResultCodes.ResultOk, 200u, lg.eaf(14283));
                     if ((this.Content != null))
                     {
                         this.Content.Close();
@@ -816,22 +816,22 @@ namespace ZaltaVex.Licensing.Core{
                 // keeps reading, while a read of 3000 returns ResultFalse.
                 if ((pcbRead >= cb))
                 {
-                    return 0u;
+                    return HResultCodes.ResultOk;
                 }
-                return 1u;
+                return HResultCodes.ResultFalse;
             }
             public uint SeekData(long dlibMove, uint dwOrigin, out ulong plibNewPosition)
             {
                 plibNewPosition = ((ulong)(0));
-                return 0u;
+                return HResultCodes.ResultOk;
             }
             public uint LockRequest(uint dwOptions)
             {
-                return 0u;
+                return HResultCodes.ResultOk;
             }
             public uint UnlockRequest()
             {
-                return 0u;
+                return HResultCodes.ResultOk;
             }
         }
         /// <summary>
@@ -860,7 +860,7 @@ namespace ZaltaVex.Licensing.Core{
         /// of throwing.
         /// </summary>
         [global::System.Runtime.InteropServices.ComImportAttribute()]
-        [global::System.Runtime.InteropServices.GuidAttribute(""+@"79eac9e5-baf9-11ce-8c82-00aa004ba90b"+@"")]
+        [global::System.Runtime.InteropServices.GuidAttribute("79eac9e5-baf9-11ce-8c82-00aa004ba90b")]
         [global::System.Runtime.InteropServices.InterfaceTypeAttribute(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
         private interface IBindingHostInfo
         {
@@ -874,7 +874,7 @@ namespace ZaltaVex.Licensing.Core{
             uint ReportResult([global::System.Runtime.InteropServices.In()] uint result, [global::System.Runtime.InteropServices.In()] uint error, [global::System.Runtime.InteropServices.In()] [global::System.Runtime.InteropServices.MarshalAsAttribute(global::System.Runtime.InteropServices.UnmanagedType.LPWStr)] string resultText);
         }
         [global::System.Runtime.InteropServices.ComImportAttribute()]
-        [global::System.Runtime.InteropServices.GuidAttribute(""+@"79eac9e1-baf9-11ce-8c82-00aa004ba90b"+@"")]
+        [global::System.Runtime.InteropServices.GuidAttribute("79eac9e1-baf9-11ce-8c82-00aa004ba90b")]
         [global::System.Runtime.InteropServices.InterfaceTypeAttribute(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
         private interface IUrlParseQuery
         {
@@ -898,7 +898,7 @@ namespace ZaltaVex.Licensing.Core{
             ShowHelp = 3,
         }
         [global::System.Runtime.InteropServices.ComImportAttribute()]
-        [global::System.Runtime.InteropServices.GuidAttribute(""+@"79eac9ec-baf9-11ce-8c82-00aa004ba90b"+@"")]
+        [global::System.Runtime.InteropServices.GuidAttribute("79eac9ec-baf9-11ce-8c82-00aa004ba90b")]
         [global::System.Runtime.InteropServices.InterfaceTypeAttribute(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
         private interface IProtocolInfo
         {
@@ -1046,7 +1046,7 @@ namespace ZaltaVex.Licensing.Core{
             
             internal const uint ErrorNoInterface = 2147500034u;
             
-            internal const uint ErrorAccessDenied = 2147746064u;
+            internal const uint ErrorNoAggregation = 2147746064u;
             
             internal const uint ErrorNotSupported = 2148270097u;
             
@@ -1060,7 +1060,7 @@ namespace ZaltaVex.Licensing.Core{
         /// </summary>
         [global::System.Runtime.InteropServices.ComImportAttribute()]
         [global::System.Runtime.InteropServices.InterfaceTypeAttribute(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
-        [global::System.Runtime.InteropServices.GuidAttribute(""+@"00000001-0000-0000-C000-000000000046"+@"")]
+        [global::System.Runtime.InteropServices.GuidAttribute("00000001-0000-0000-C000-000000000046")]
         private interface IComUnknown
         {
             [global::System.Runtime.InteropServices.PreserveSigAttribute()]
@@ -1087,7 +1087,7 @@ namespace ZaltaVex.Licensing.Core{
         /// </summary>
         [global::System.Runtime.InteropServices.ComImportAttribute()]
         [global::System.Runtime.InteropServices.InterfaceTypeAttribute(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
-        [global::System.Runtime.InteropServices.GuidAttribute(""+@"79eac9e7-baf9-11ce-8c82-00aa004ba90b"+@"")]
+        [global::System.Runtime.InteropServices.GuidAttribute("79eac9e7-baf9-11ce-8c82-00aa004ba90b")]
         private interface IProtocolRegistrar
         {
             [global::System.Runtime.InteropServices.PreserveSigAttribute()]
@@ -1104,7 +1104,7 @@ namespace ZaltaVex.Licensing.Core{
         /// </summary>
         [global::System.Runtime.InteropServices.ComImportAttribute()]
         [global::System.Runtime.InteropServices.InterfaceTypeAttribute(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
-        [global::System.Runtime.InteropServices.GuidAttribute(""+@"79eac9e4-baf9-11ce-8c82-00aa004ba90b"+@"")]
+        [global::System.Runtime.InteropServices.GuidAttribute("79eac9e4-baf9-11ce-8c82-00aa004ba90b")]
         private interface IProtocolReader
         {
             [global::System.Runtime.InteropServices.PreserveSigAttribute()]
