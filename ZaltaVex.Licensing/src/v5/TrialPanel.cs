@@ -302,9 +302,9 @@ namespace ZaltaVex.Licensing.v5
 		{
 			var limits = this.Limit.Limits.FindExtendableLimits(true);
 			if (limits == null || limits.Length == 0) return;
-			ShowPage(TrialLimit.PageIds.Extend, delegate(FormResult g)
+			ShowPage(TrialLimit.PageIds.Extend, delegate(FormResult result)
 			{
-				switch (g)
+				switch (result)
 				{
 					case FormResult.Success:
 						// An extension may have restored the trial, so the continue button's
@@ -338,11 +338,11 @@ namespace ZaltaVex.Licensing.v5
 			if (limit != null)
 			{
 				IsInRegistrationPage = true;
-				ShowPage(limit, null, delegate(FormResult g)
+				ShowPage(limit, null, delegate(FormResult result)
 				{
 					// Only Retry and Success close the trial form. Other results leave the trial
 					// page in place.
-					switch (g)
+					switch (result)
 					{
 						case FormResult.Retry:
 							Return(FormResult.Retry);
